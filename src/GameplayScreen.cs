@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Media;
 using System;
 using System.IO;
@@ -342,7 +341,6 @@ namespace Puzzle_Pandemonium
                 MediaPlayer.IsRepeating = true;
                 MediaPlayer.Play(backgroundMusic);
                 MediaPlayer.Volume = GameOptions.volume;
-                MediaPlayer.IsVisualizationEnabled = true;
             }
             else
                 MediaPlayer.Stop();
@@ -2139,7 +2137,6 @@ namespace Puzzle_Pandemonium
         {
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
 
-            MediaPlayer.GetVisualizationData(visualizationData);
             if (IsActive)
             {
                 // Play time runs only while at least two players are still in, or while a solo
