@@ -324,6 +324,7 @@ namespace Tests
                     Assert.Equal(taunt == 1, Field<object>(round, "dropOne") != null);
                     Assert.Equal(taunt == 2, Field<object[]>(round, "tcombo")[0] != null);
                     int[,,] p = Field<int[,,]>(round, "p");
+                    Array.Clear(p);
                     for (int j = 0; j < 5; j++)
                         p[0, 0, j] = j == 0 ? 2 : 1;
                     Step(round, 1);
