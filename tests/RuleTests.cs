@@ -44,6 +44,15 @@ namespace Tests
                 p[s, i, j] = cells[i];
         }
 
+        /// <summary>
+        /// Column 0 of seat 0: colour 2 in row 0, then length blocks of colour 1.
+        /// </summary>
+        void Column(int length)
+        {
+            for (int j = 0; j <= length; j++)
+                p[0, 0, j] = j == 0 ? 2 : 1;
+        }
+
         int Count(int s, int j, int value)
         {
             return Enumerable.Range(0, 6).Count(i => p[s, i, j] == value);
@@ -61,8 +70,7 @@ namespace Tests
             {
                 // A column of three over a different colour.
                 NewRound();
-                for (int j = 0; j < 4; j++)
-                    p[0, 0, j] = j == 0 ? 2 : 1;
+                Column(3);
                 Call(round, "checkmatch", 0);
                 Assert.Equal(3, p[0, 6, 0]);
                 Assert.All(new[] { 1, 2, 3 }, j => Assert.Equal(16, p[0, 0, j] & 16));
@@ -96,8 +104,7 @@ namespace Tests
                 foreach (var size in scores)
                 {
                     NewRound();
-                    for (int j = 0; j <= size.Key; j++)
-                        p[0, 0, j] = j == 0 ? 2 : 1;
+                    Column(size.Key);
                     Call(round, "checkmatch", 0);
                     Assert.Equal(size.Value, Score());
                 }
@@ -128,8 +135,7 @@ namespace Tests
             {
                 NewRound();
                 // A falling block lands on two of its colour.
-                for (int j = 0; j < 4; j++)
-                    p[0, 0, j] = j == 0 ? 2 : 1;
+                Column(3);
                 p[0, 0, 3] |= 0x80;
                 Call(round, "checkmatch", 0);
                 Assert.Equal(1, Field<int[]>(round, "chaincount")[0]);
@@ -319,6 +325,50 @@ namespace Tests
                 Press(manager, Keys.Up);
                 Press(manager, Keys.Left);
                 Assert.Equal(2, GameOptions.numberOfPlayers);
+            });
+        }
+
+        [Fact]
+        public void Layout_OneThreeAndFourPlayerRoundsRunSideBySide()
+        {
+            Run(game =>
+            {
+                JobTests.StartOptions();
+                Guide.SetTrialMode(false);
+                try
+                {
+                    foreach (int players in new[] { 3, 4, 1 })
+                    {
+                        ScreenManager manager = Restart(game);
+                        Press(manager, Keys.Down);
+                        Press(manager, Keys.Enter);
+                        Press(manager, Keys.Right);
+                        Press(manager, Keys.Escape);
+                        Settle(manager);
+                        Press(manager, Keys.Up);
+                        Press(manager, Keys.Enter);
+                        Settle(manager);
+                        round = (GameplayScreen)Top(manager);
+                        Press(manager, Keys.B);
+                        for (int frame = 0; frame < 100; frame++)
+                            round.HandleInput(new InputState());
+                        round.Draw(new GameTime());
+
+                        Assert.Equal(players, Field<int>(round, "numplayers"));
+                        float scale = Field<Vector2>(round, "dspcnvfactor").X;
+                        int[] posx = Field<int[]>(round, "posx");
+                        for (int s = 0; s < players; s++)
+                        {
+                            Assert.InRange(posx[s] * scale, 0, 1280 - 300 * scale);
+                            if (s > 0)
+                                Assert.True(posx[s] - posx[s - 1] >= 300);
+                        }
+                    }
+                }
+                finally
+                {
+                    Guide.SetTrialMode(true);
+                }
             });
         }
 
