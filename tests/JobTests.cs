@@ -18,7 +18,7 @@ namespace Tests
     {
         static readonly GameTime Long = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(10));
 
-        public static void StartOptions()
+        internal static void StartOptions()
         {
             GameOptions.numberOfPlayers = 2;
             GameOptions.playerType = 1;
@@ -30,14 +30,22 @@ namespace Tests
         }
 
         /// <summary>
-        /// Play Game from the main menu, then B to join.
+        /// Play Game from the main menu.
         /// </summary>
-        static GameplayScreen StartRound(Game1 game, out ScreenManager manager)
+        static GameplayScreen OpenRound(Game1 game, out ScreenManager manager)
         {
             manager = Restart(game);
             Press(manager, Keys.Enter);
             Settle(manager);
-            var round = (GameplayScreen)Top(manager);
+            return (GameplayScreen)Top(manager);
+        }
+
+        /// <summary>
+        /// Play Game from the main menu, then B to join.
+        /// </summary>
+        static GameplayScreen StartRound(Game1 game, out ScreenManager manager)
+        {
+            GameplayScreen round = OpenRound(game, out manager);
             Press(manager, Keys.B);
             return round;
         }
@@ -202,10 +210,8 @@ namespace Tests
             {
                 StartOptions();
                 game.explosion.Update(Long);
-                ScreenManager manager = Restart(game);
-                Press(manager, Keys.Enter);
-                Settle(manager);
-                var round = (GameplayScreen)Top(manager);
+                ScreenManager manager;
+                GameplayScreen round = OpenRound(game, out manager);
                 Assert.Equal(0, Field<int>(round, "gamepadsel"));
                 Press(manager, Keys.B);
                 Assert.Equal(1, Field<int>(round, "gamepadsel"));
