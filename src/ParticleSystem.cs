@@ -111,7 +111,7 @@ namespace Puzzle_Pandemonium
             p.Initialize(where, velocity * direction, acceleration * direction, lifetime, scale, rotationSpeed);
         }
 
-        public static float RandomBetween(float min, float max)
+        static float RandomBetween(float min, float max)
         {
             return min + Game1.Random.NextSingle() * (max - min);
         }
