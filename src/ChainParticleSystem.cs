@@ -93,6 +93,9 @@ namespace Puzzle_Pandemonium
 
             foreach (Particle p in particles)
             {
+                if (!p.Active)
+                    continue;
+
                 // cc runs from 0 at spawn to 1 at expiry and also serves as the layer depth.
                 float cc = p.TimeSinceStart / p.Lifetime;
                 // The colour clamps alpha to 1, so the sprite stays opaque until cc = 0.5 and then

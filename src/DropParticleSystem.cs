@@ -89,6 +89,9 @@ namespace Puzzle_Pandemonium
 
             foreach (Particle p in particles)
             {
+                if (!p.Active)
+                    continue;
+
                 float cc = p.TimeSinceStart / p.Lifetime;
                 // Alpha clamps at 1, so the strip stays opaque for the first 75% of its life, then
                 // fades, e.g. cc 0.9 gives 0.4.

@@ -1617,7 +1617,7 @@ namespace Puzzle_Pandemonium
                                       x = 1;
                                    else if (p[s, 1, i] == p[s, 3, i] && p[s, 1, i] == p[s, 5, i])
                                       x = 1;
-                                   else if (p[s, 1, i] == p[s, 4, i] && p[s, 1, i] == p[s, 4, i])
+                                   else if (p[s, 1, i] == p[s, 4, i] && p[s, 1, i] == p[s, 5, i])
                                       x = 1;
 					    }
                         if (p[s, 2, i] != 0 && (p[s, 2, i] & 240) == 0)
@@ -2097,7 +2097,7 @@ namespace Puzzle_Pandemonium
 
                     if (j > 0)
                     {
-                        while (p[0, i, j] == p[0, i, j - 1])
+                        while (p[0, i, j] == p[0, i, j - 1] || (i > 0 && p[0, i, j] == p[0, i - 1, j]))
                         {
                             p[0, i, j] = random.Next() % 5 + 1;
                         /*make edges of 4x4 set of columns identi-cals*/
@@ -2217,7 +2217,7 @@ namespace Puzzle_Pandemonium
                             }
                             // Join is complete once the joined humans plus the computer players
                             // fill every seat.
-                            if((nextplayersel+computerplayers)>=numplayers)
+                            if((gamepadsel==0) && (nextplayersel+computerplayers)>=numplayers)
                             { gamepadsel=1;
                             gameready[0]=0;
                             gameready[1]=0;
@@ -2732,7 +2732,7 @@ namespace Puzzle_Pandemonium
 					
 					// The shared wildcard colour cycles through 1-5 every 11 board draws, so all
 					// wildcards flash together.
-					if(changewildcardblock == 0) {
+					if((changewildcardblock == 0) && (j == 0) && (k == 0)) {
 						wildcardblock = (wildcardblock%5)+1;
 					}
 					if( (bval & 15) == 12) {
