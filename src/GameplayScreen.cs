@@ -2707,6 +2707,12 @@ namespace Puzzle_Pandemonium
 			Color partmode = new Color(new Vector4(1.0f, 1.0f, 1.0f, partalpha));
 			Color blockmode = Color.White;
 			
+			// The shared wildcard colour cycles through 1-5 every 11 board draws, so all
+			// wildcards flash together.
+			if(changewildcardblock == 0) {
+				wildcardblock = (wildcardblock%5)+1;
+			}
+			
 			for(j=0; j<13; j++)
 			{
 				
@@ -2730,11 +2736,6 @@ namespace Puzzle_Pandemonium
 						blockmode = Color.White;
 					}
 					
-					// The shared wildcard colour cycles through 1-5 every 11 board draws, so all
-					// wildcards flash together.
-					if((changewildcardblock == 0) && (j == 0) && (k == 0)) {
-						wildcardblock = (wildcardblock%5)+1;
-					}
 					if( (bval & 15) == 12) {
                         bval &= 0xf0;
                         bval |= wildcardblock;
