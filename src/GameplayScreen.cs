@@ -470,7 +470,7 @@ namespace Puzzle_Pandemonium
 
                             // A longer hold lowers the pitch. The hold is capped at 126, so the
                             // pitch stays between 0 and about -0.98.
-                            float pitch = -2.0f*((float)(Math.Min(((p[s,i,j]>>24) & 0xff),126)))/256.0f;
+                            float pitch = -2.0f*Math.Min(((p[s,i,j]>>24) & 0xff),126)/256.0f;
                             if (GameOptions.currentTaunt != 0)
                             {
                                 explosioni.Play(GameOptions.soundvolume, pitch);
@@ -1326,7 +1326,7 @@ namespace Puzzle_Pandemonium
 			else if(matchhalt[s] != 0)
 			{ matchhalt[s]--; }
 			// Publishes the rise counter in the spare column 6.
-			p[s,6,1] = (ushort) movecount[s];
+			p[s,6,1] = movecount[s];
 		}
 		
 		// find the closest block (to column firstcol) in row row with the value 
