@@ -119,8 +119,6 @@ namespace Puzzle_Pandemonium
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;//
             Viewport viewport = ScreenManager.GraphicsDevice.Viewport;//
             Rectangle fullscreen = new Rectangle(0, 0, viewport.Width, viewport.Height);//
-            byte fade = TransitionAlpha;//
-            double playtime = gameTime.TotalGameTime.TotalSeconds;
 
             // resolution
             Vector2 centersize = new Vector2(viewport.Width / 1280.0f, viewport.Height / 720.0f);

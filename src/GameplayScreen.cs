@@ -2641,11 +2641,10 @@ namespace Puzzle_Pandemonium
 			}		
 			
 			string sc;
-			int sz = 0;
 			if(numplayers==1)
 			{
 				sc = "Score "+score[s];
-				spriteBatch.DrawString(gameFont, sc, new Vector2((posx[s]+100-sz)*dspcnvfactor.X, (90-posy[s])*dspcnvfactor.Y), Color.Yellow, 0f, new Vector2(0.0f, 0.0f), 0.75f, SpriteEffects.None, 0);
+				spriteBatch.DrawString(gameFont, sc, new Vector2((posx[s]+100)*dspcnvfactor.X, (90-posy[s])*dspcnvfactor.Y), Color.Yellow, 0f, new Vector2(0.0f, 0.0f), 0.75f, SpriteEffects.None, 0);
 			}
         }
 
