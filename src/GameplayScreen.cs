@@ -2895,11 +2895,11 @@ namespace Puzzle_Pandemonium
             {
             if (gameover[i] == 1)
             {
-                double i1 = gameTime.TotalGameTime.TotalSeconds;
-                float i2 = (float)Math.Sin(i1 * 6) + 1.0f;
-                float i3 = 1.0f + (i2 * 0.1f);
+                double totalseconds = gameTime.TotalGameTime.TotalSeconds;
+                float wave = (float)Math.Sin(totalseconds * 6) + 1.0f;
+                float pulse = 1.0f + (wave * 0.1f);
 
-                spriteBatch.Draw(loser.sprite, new Vector2((posx[i] + 150) * dspcnvfactor.X, 300 * dspcnvfactor.Y), null, Color.White, 0, new Vector2(150, 50), dspcnvfactor*i3, SpriteEffects.None, 0.0f);
+                spriteBatch.Draw(loser.sprite, new Vector2((posx[i] + 150) * dspcnvfactor.X, 300 * dspcnvfactor.Y), null, Color.White, 0, new Vector2(150, 50), dspcnvfactor*pulse, SpriteEffects.None, 0.0f);
                 if (gameready[i] == 1)
                 { tmpsprite = readyTexture; }
                 else
@@ -2921,11 +2921,11 @@ namespace Puzzle_Pandemonium
                             {
                                 gameready[i] = 1;
                             }
-                            double i1 = gameTime.TotalGameTime.TotalSeconds;
-                            float i2 = (float)Math.Sin(i1 * 6) + 1.0f;
-                            float i3 = 1.0f + (i2 * 0.1f);
+                            double totalseconds = gameTime.TotalGameTime.TotalSeconds;
+                            float wave = (float)Math.Sin(totalseconds * 6) + 1.0f;
+                            float pulse = 1.0f + (wave * 0.1f);
 
-                            spriteBatch.Draw(winner.sprite, new Vector2((posx[i] + 150) * dspcnvfactor.X, 300 * dspcnvfactor.Y), null, Color.White, 0, new Vector2(150, 50), dspcnvfactor*i3, SpriteEffects.None, 0.0f);
+                            spriteBatch.Draw(winner.sprite, new Vector2((posx[i] + 150) * dspcnvfactor.X, 300 * dspcnvfactor.Y), null, Color.White, 0, new Vector2(150, 50), dspcnvfactor*pulse, SpriteEffects.None, 0.0f);
                             if (gameready[i] == 1)
                             { tmpsprite = readyTexture; }
                             else
