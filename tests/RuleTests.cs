@@ -12,7 +12,7 @@ using static Tests.GameHost;
 namespace Tests
 {
     /// <summary>
-    /// The rules that the jobs rest on, on the boards of a two-player human round.
+    /// The rules that the features rest on, on the boards of a two-player human round.
     /// </summary>
     public class RuleTests
     {
@@ -24,7 +24,7 @@ namespace Tests
         /// </summary>
         void NewRound()
         {
-            JobTests.StartOptions();
+            FeatureTests.StartOptions();
             GameOptions.playerType = 0;
             GameOptions.currentTaunt = 0;
             round = new GameplayScreen();
@@ -291,7 +291,7 @@ namespace Tests
         {
             Run(game =>
             {
-                JobTests.StartOptions();
+                FeatureTests.StartOptions();
                 ScreenManager manager = Restart(game);
                 Press(manager, Keys.Down);
                 Press(manager, Keys.Enter);
@@ -333,7 +333,7 @@ namespace Tests
         {
             Run(game =>
             {
-                JobTests.StartOptions();
+                FeatureTests.StartOptions();
                 Guide.SetTrialMode(false);
                 try
                 {

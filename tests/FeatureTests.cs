@@ -12,9 +12,9 @@ using static Tests.GameHost;
 namespace Tests
 {
     /// <summary>
-    /// One test for each job of the game, driven through the screens as the game joins them.
+    /// One test for each feature of the game, driven through the screens as the game joins them.
     /// </summary>
-    public class JobTests
+    public class FeatureTests
     {
         static readonly GameTime Long = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(10));
 
