@@ -41,7 +41,8 @@ namespace Puzzle_Pandemonium
         }
 
         /// <summary>
-        /// sy is the row of the sheet, kept as in ChainParticleSystem.AddParticles2.
+        /// sy is taken as in ChainParticleSystem.AddParticles2 and left unused: vdisplay draws
+        /// the whole row texture.
         /// </summary>
         public void AddParticles2(Vector2 where, int sy)
         {
@@ -56,7 +57,6 @@ namespace Puzzle_Pandemonium
                 p.Velocity = new Vector2(0, -p.Velocity.Length());
                 p.Acceleration = -p.Velocity / p.Lifetime;
                 p.Rotation = 0;
-                p.SpriteSelect = new Rectangle(0, sy * 150, 1262, 150);
                 p.MiscParm = Game1.Random.Next(3);
             }
         }
